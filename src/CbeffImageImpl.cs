@@ -1,0 +1,33 @@
+namespace Com.Vellebex.IcaoFace
+{
+    /// <summary>
+    /// 
+    /// @since 1.00.00
+    /// 
+    /// </summary>
+    /// <CreatedAt> May 24, 2011 3:51:53 PM </CreatedAt>
+    internal class CbeffImageImpl : CbeffImage
+    {
+        public CbeffImageImpl(long cbeffHandle, Cbeff cbeff, int imageIndex) : base(cbeffHandle, cbeff, imageIndex)
+        {
+        }
+
+        /// <summary>
+        /// Changes which image in the container later native calls address, without checking the
+        /// index.
+        /// </summary>
+        public void setImageIndex(int imageIndex)
+        {
+            this.imageIndex = imageIndex;
+        }
+
+        /// <summary>
+        /// Only the container object is replaced; cbeffHandle keeps its old value, so native calls
+        /// still use the earlier handle.
+        /// </summary>
+        public void setCbeff(long cbeffHanfle, Cbeff cbeff)
+        {
+            this.cbeff = cbeff;
+        }
+    }
+}

@@ -1,0 +1,157 @@
+namespace Com.Vellebex.IcaoFace {
+[System.CLSCompliant(true)]
+public partial class FaceImage : BaseImage, System.IDisposable {
+	#region Public Atributes	
+	#endregion Public Atributes
+
+	#region PROTECTED ATTRIBUTES
+		protected long nativeFaceImage;
+
+		protected bool _mouthDetectionEnabled;
+	#endregion PROTECTED ATTRIBUTES
+
+	#region push
+		/// <summary>
+		/// Takes over the native handle, which Dispose later frees.
+		/// </summary>
+		protected FaceImage(long handle, bool mouthDetection) {
+			this.nativeFaceImage = handle;
+			this._mouthDetectionEnabled = mouthDetection;
+		}
+	#endregion
+
+	#region get, dispose
+		private unsafe void DeleteNativeFaceImage() {
+			VellebexIcaoFaceException.checkError(Module1.GrIFDeleteFaceImage (
+				(int)this.nativeFaceImage
+			));
+		}
+
+		public virtual int Width {
+			get {
+				return Module1.GrIFGetFaceImageWidth((int)this.nativeFaceImage);
+			}
+		}
+
+		public virtual int Height {
+			get {
+				return Module1.GrIFGetFaceImageHeight((int)this.nativeFaceImage);
+			}
+		}
+
+		public virtual System.Drawing.Size Size {
+			get {
+				System.Drawing.Size _return = new System.Drawing.Size(Width, Height);
+				return _return;
+			}
+		}
+
+		public virtual System.Drawing.Point LeftEye {
+			set {
+				VellebexIcaoFaceException.checkError(Module1.GrIFSetFaceImageLeftEye (
+					(int)this.nativeFaceImage, value.X, value.Y
+				));
+			}
+		}
+
+		public virtual System.Drawing.Point RightEye {
+			set {
+				VellebexIcaoFaceException.checkError(Module1.GrIFSetFaceImageRightEye (
+					(int)this.nativeFaceImage, value.X, value.Y
+				));
+			}
+		}
+
+		public virtual System.Drawing.Point Mouth {
+			set {
+				VellebexIcaoFaceException.checkError(Module1.GrIFSetFaceImageMouth(
+					(int)this.nativeFaceImage, value.X, value.Y
+				));
+			}
+		}
+
+		/// <summary>
+		/// The cached flag changes only after the native call succeeds, so a throwing checkError
+		/// leaves it at its old value.
+		/// </summary>
+		public  bool MouthDetectionEnabled {
+			get {
+				return this._mouthDetectionEnabled;
+			}
+			set {
+				if (value == true) {
+					VellebexIcaoFaceException.checkError(Module1.GrIFSetFaceImageMouthOption(
+						(int)this.nativeFaceImage,
+						(int)1
+					));
+				} else {
+					VellebexIcaoFaceException.checkError(Module1.GrIFSetFaceImageMouthOption(
+						(int)this.nativeFaceImage,
+						(int)0
+					));
+				}
+			this._mouthDetectionEnabled = value;
+			}
+		}
+
+		/// <summary>
+		/// Draws on the bitmap returned by Image and returns that same bitmap. Each feature is a
+		/// cross whose arms reach width*4 pixels from the point; width 2 gives 8-pixel arms, 16
+		/// across. Each feature has its own try, so one that throws VellebexIcaoFaceException is
+		/// skipped and the rest are still drawn.
+		/// </summary>
+		public virtual System.Drawing.Bitmap ImageWithFeatures(int width, System.Drawing.Color color) {
+			System.Drawing.Bitmap im = this.Image;
+			System.Drawing.Graphics gim = System.Drawing.Graphics.FromImage(im);
+			System.Drawing.Pen pen = new System.Drawing.Pen(color, width);
+			int Size = width * 4;
+
+			try {
+				System.Drawing.Point temp = this.LeftEye;
+				gim.DrawLine(pen, this.LeftEye.X - Size, this.LeftEye.Y, this.LeftEye.X + Size, temp.Y);
+				gim.DrawLine(pen, this.LeftEye.X, this.LeftEye.Y - Size, this.LeftEye.X, this.LeftEye.Y + Size);
+			} catch (VellebexIcaoFaceException) {}
+
+			try {
+				gim.DrawLine(pen, this.RightEye.X - Size, this.RightEye.Y, this.RightEye.X + Size, this.RightEye.Y);
+				gim.DrawLine(pen, this.RightEye.X, this.RightEye.Y - Size, this.RightEye.X, this.RightEye.Y + Size);
+			} catch(VellebexIcaoFaceException) {}
+
+			try {
+				gim.DrawLine(pen, this.Mouth.X - Size, this.Mouth.Y, this.Mouth.X + Size, this.Mouth.Y);
+				gim.DrawLine(pen, this.Mouth.X, this.Mouth.Y - Size, this.Mouth.X, this.Mouth.Y + Size);
+			} catch(VellebexIcaoFaceException) {}
+
+			return im;
+		}
+
+		public virtual System.Drawing.Bitmap ImageWithFeatures(int width) {
+			return this.ImageWithFeatures(width, System.Drawing.Color.Red);
+		}
+
+		/// <summary>
+		/// A one-pixel red pen, so each cross arm is 4 pixels long.
+		/// </summary>
+		public virtual System.Drawing.Bitmap ImageWithFeatures() {
+			return this.ImageWithFeatures(1);
+		}
+
+		/// <summary>
+		/// Only the disposing path deletes the native face image.
+		/// </summary>
+		protected virtual void Dispose (bool p) {
+			if  (p) {
+				VellebexIcaoFaceException.checkError(Module1.GrIFDeleteFaceImage (
+					(int)this.nativeFaceImage
+				));
+			}
+		}
+
+		
+			public void Dispose () {
+				this.Dispose(true);
+				System.GC.SuppressFinalize(this);
+			}
+	#endregion get, dispose
+}
+}

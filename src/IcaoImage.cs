@@ -1,0 +1,255 @@
+namespace Com.Vellebex.IcaoFace {
+[System.CLSCompliant(true)]
+public partial class IcaoImage : BaseImage, System.IDisposable {
+	#region Public Atributes
+		/// <summary>
+		/// Type of Icao Fit
+		/// </summary>	
+		public enum IcaoFitType {
+			/// <summary>
+			///Basic
+			/// </summary>	
+			Basic = (int)0,
+
+			/// <summary>
+			///Full Frontal
+			/// </summary>	
+			FullFrontal = (int)1,
+
+			/// <summary>
+			///Filled Full Frontal
+			/// </summary>	
+			FilledFullFrontal = (int)2,
+
+			/// <summary>
+			///Token
+			/// </summary>	
+			Token = (int)3
+		}
+		/// <summary>
+		/// Size of the Token
+		/// </summary>	
+		public enum IcaoTokenMode {
+			/// <summary>
+			///Auto
+			/// </summary>	
+			Mode_Auto = (int)-1,
+
+			/// <summary>
+			///720 pixels
+			/// </summary>	
+			Mode_720 = (int)720,
+
+			/// <summary>
+			///480 pixels
+			/// </summary>	
+			Mode_480 = (int)480,
+
+			/// <summary>
+			///240 pixels
+			/// </summary>	
+			Mode_240 = (int)240
+		}
+		/// <summary>
+		/// Specify how the image should be processed to get a full frontal image.
+		/// </summary>	
+		public enum IcaoFullFrontalMode	{
+			/// <summary>
+			/// Maintains the proportionality between image height and width.
+			/// </summary>
+			AspectRatio = (int)0,
+			/// <summary>
+			/// Fills the Full Frontal image boundaries.
+			/// </summary>
+			FilledFullFrontal = (int)2,
+			/// <summary>
+			/// It is what we call here as standard Full Frontal.
+			/// </summary>
+			FullFrontal = (int)1
+		}
+	#endregion Public Atributes
+
+	#region PROTECTED ATTRIBUTES
+		protected long nativeIcaoImage;
+
+		protected int width;
+
+		protected int height;
+
+		protected System.Drawing.Rectangle ROI;
+
+		protected IcaoFitType fittype;
+	#endregion PROTECTED ATTRIBUTES
+
+	#region push
+		/// <summary>
+		/// ptrProps is the address of a GrFaceImageProperties. Its size, bounds and fit are copied
+		/// into fields here, so the getters below never call native code.
+		/// </summary>
+		protected unsafe IcaoImage(long handle, long ptrProps) {
+			GrFaceImageProperties * p = (GrFaceImageProperties *)ptrProps;
+
+			this.nativeIcaoImage = handle;
+			this.width = p->width;
+			this.height = p->height;
+			int X, y;
+			X = p->left;
+			y = p->top;
+			// The native edges become origin and size; left 10, top 20, right 110, bottom 170
+			// gives a 100x150 rectangle at (10,20).
+			this.ROI = new System.Drawing.Rectangle(X, y, p->right - X, p->bottom - y);
+			// A fit value outside 0 to 3 leaves fittype at its default, Basic.
+			switch (p->imageFit) {
+				case 0: this.fittype = IcaoFitType.Basic; break;
+				case 1: this.fittype = IcaoFitType.FullFrontal; break;
+				case 2: this.fittype = IcaoFitType.FilledFullFrontal; break;
+				case 3: this.fittype = IcaoFitType.Token; break;
+			}
+		}
+
+		/// <summary>
+		/// Reuses the cached size, region and fit of refIcao for the new handle instead of reading
+		/// them again.
+		/// </summary>
+		protected IcaoImage(long handle, IcaoImage refIcao) {
+			this.nativeIcaoImage = handle;
+			this.width = refIcao.width;
+			this.height = refIcao.height;
+			this.ROI = refIcao.ROI;
+			this.fittype = refIcao.fittype;
+		}
+	#endregion
+
+	#region get, dispose
+		public virtual int Width {
+			get {
+				return this.width;
+			}
+		}
+
+		public virtual int Height {
+			get {
+				return this.height;
+			}
+		}
+
+		public virtual System.Drawing.Size Size {
+			get {
+				System.Drawing.Size _return = new System.Drawing.Size(Width, Height);
+				return _return;
+			}
+		}
+
+		/// <summary>
+		/// Feature positions cannot be set on this type; each of these setters always throws with
+		/// code -5.
+		/// </summary>
+		public virtual System.Drawing.Point LeftEye {
+			set {
+				throw new VellebexIcaoFaceException(-5);
+			}
+		}
+
+		public virtual System.Drawing.Point RightEye {
+			set {
+				throw new VellebexIcaoFaceException(-5);
+			}
+		}
+
+		public virtual System.Drawing.Point Mouth {
+			set {
+				throw new VellebexIcaoFaceException(-5);
+			}
+		}
+
+
+		public System.Drawing.Rectangle RegionOfInterest {
+			get {
+				return this.ROI;
+			}
+		}
+
+		public IcaoFitType FitType {
+			get {
+				return this.fittype;
+			}
+		}
+
+		/// <summary>
+		/// Same crosses as on a face image, with arms of width*4 pixels, plus an outline of the
+		/// cached region of interest. Each feature that throws VellebexIcaoFaceException is
+		/// skipped, and the bitmap from Image is drawn on and returned.
+		/// </summary>
+		public virtual System.Drawing.Bitmap ImageWithFeatures(int width, System.Drawing.Color color) {
+			System.Drawing.Bitmap im = this.Image;
+			System.Drawing.Graphics gim = System.Drawing.Graphics.FromImage(im);
+			System.Drawing.Pen pen = new System.Drawing.Pen(color, width);
+			int Size = width * 4;		
+
+			try {
+				System.Drawing.Point temp = this.LeftEye;
+				gim.DrawLine(pen, this.LeftEye.X - Size, this.LeftEye.Y, this.LeftEye.X + Size, temp.Y);
+				gim.DrawLine(pen, this.LeftEye.X, this.LeftEye.Y - Size, this.LeftEye.X, this.LeftEye.Y + Size);
+			} catch (VellebexIcaoFaceException) {}
+	    
+			try {
+				gim.DrawLine(pen, this.RightEye.X - Size, this.RightEye.Y, this.RightEye.X + Size, this.RightEye.Y);
+				gim.DrawLine(pen, this.RightEye.X, this.RightEye.Y - Size, this.RightEye.X, this.RightEye.Y + Size);
+			} catch(VellebexIcaoFaceException) {}
+	    
+			try {
+				gim.DrawLine(pen, this.Mouth.X - Size, this.Mouth.Y, this.Mouth.X + Size, this.Mouth.Y);
+				gim.DrawLine(pen, this.Mouth.X, this.Mouth.Y - Size, this.Mouth.X, this.Mouth.Y + Size);
+			} catch(VellebexIcaoFaceException) {}
+
+			try {
+				System.Drawing.Rectangle RegionOfInterest = this.RegionOfInterest;
+				gim.DrawRectangle(pen, RegionOfInterest);
+			} catch (VellebexIcaoFaceException) {}
+
+			return im;
+		}
+
+		public virtual System.Drawing.Bitmap ImageWithFeatures(int width) {
+			return this.ImageWithFeatures(width, System.Drawing.Color.Red);
+		}
+
+		public virtual System.Drawing.Bitmap ImageWithFeatures() {
+			return this.ImageWithFeatures(1);
+		}
+
+		public virtual BaseImage SetBrightness(double level) {
+			return SetBrightIcaoImage(level);
+		}
+
+		public virtual BaseImage SetContrast(double level) {
+			return SetContrastIcaoImage(level);
+		}
+
+		public virtual BaseImage AutoEnhance() {
+			return AutoEnhanceIcaoImage();
+		}
+
+		/// <summary>
+		/// Only the disposing path frees the native image; a false argument does nothing.
+		/// </summary>
+		protected virtual void Dispose (bool p) {
+			if  (p) {
+				this.DeleteNativeIcao();
+			}
+		}
+	
+			private unsafe void DeleteNativeIcao() {
+				VellebexIcaoFaceException.checkError(Module1.GrIFDeleteIcao (
+					(int)this.nativeIcaoImage
+				));
+			}
+
+		public void Dispose () {
+				this.Dispose(true);
+				System.GC.SuppressFinalize(this);
+			}
+
+	#endregion get, dispose
+}
+}
