@@ -13,7 +13,12 @@ public class Cbeff : System.IDisposable {
 	#endregion PROTECTED ATTRIBUTES
 
 	#region push
-
+		public unsafe Cbeff() {
+			int handle;
+			VellebexIcaoFaceException.checkError(Module1.GrIFCreateCbeff(&handle));
+			this.cbeffHandle = handle;
+			this.images = new List<CbeffImage>();
+		}
 	#endregion
 
 	#region get, dispose

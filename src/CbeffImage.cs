@@ -278,6 +278,53 @@ namespace Com.Vellebex.IcaoFace
         }
 
 
+        public virtual unsafe Size Size
+        {
+            get
+            {
+                int width, height;
+                VellebexIcaoFaceException.checkError(Module1.GrIFGetCbeffImageSize((int)cbeffHandle, imageIndex, &width, &height));
+                return new Size(width, height);
+            }
+        }
+
+        public virtual unsafe byte[] BufferRGB
+        {
+            get
+            {
+                Size size = Size;
+                byte[] buffer = new byte[size.Width * size.Height * 3];
+                fixed (byte* p = buffer)
+                {
+                    VellebexIcaoFaceException.checkError(Module1.GrIFGetCbeffImageBuffer((int)cbeffHandle, imageIndex, p));
+                }
+                return buffer;
+            }
+        }
+
+        public virtual Bitmap Image
+        {
+            get
+            {
+                Size size = Size;
+                return Module1.ToBitmap(BufferRGB, size.Width, size.Height);
+            }
+        }
+
+        /// <summary>
+        /// The feature point of the given code, such as CodeLeftEye; ErrorCodeFail when the image
+        /// has none.
+        /// </summary>
+        public unsafe Point this[int code]
+        {
+            get
+            {
+                int x, y;
+                VellebexIcaoFaceException.checkError(Module1.GrIFGetFaceFeaturePointCbeff((int)cbeffHandle, imageIndex, code, &x, &y));
+                return new Point(x, y);
+            }
+        }
+
         /// <summary>
         /// Both width and height come from Size, so they stay consistent with it.
         /// </summary>
@@ -297,6 +344,41 @@ namespace Com.Vellebex.IcaoFace
                 Size size = Size;
                 return size.Height;
             }
+        }
+
+        /// <summary>
+        /// Crosses with arms of width*4 pixels on the bitmap from Image; a feature that throws
+        /// VellebexIcaoFaceException is skipped.
+        /// </summary>
+        public virtual Bitmap ImageWithFeatures(int width, Color color)
+        {
+            Bitmap im = Image;
+            Graphics gim = Graphics.FromImage(im);
+            Pen pen = new Pen(color, width);
+            int size = width * 4;
+
+            try
+            {
+                gim.DrawLine(pen, LeftEye.X - size, LeftEye.Y, LeftEye.X + size, LeftEye.Y);
+                gim.DrawLine(pen, LeftEye.X, LeftEye.Y - size, LeftEye.X, LeftEye.Y + size);
+            }
+            catch (VellebexIcaoFaceException) { }
+
+            try
+            {
+                gim.DrawLine(pen, RightEye.X - size, RightEye.Y, RightEye.X + size, RightEye.Y);
+                gim.DrawLine(pen, RightEye.X, RightEye.Y - size, RightEye.X, RightEye.Y + size);
+            }
+            catch (VellebexIcaoFaceException) { }
+
+            try
+            {
+                gim.DrawLine(pen, Mouth.X - size, Mouth.Y, Mouth.X + size, Mouth.Y);
+                gim.DrawLine(pen, Mouth.X, Mouth.Y - size, Mouth.X, Mouth.Y + size);
+            }
+            catch (VellebexIcaoFaceException) { }
+
+            return im;
         }
 
         /// <summary>
@@ -367,6 +449,58 @@ namespace Com.Vellebex.IcaoFace
         }
 
         /// <summary>
+        /// The pose fields as stored, in ISO/IEC 19794-5 codes: yaw, pitch and roll are fields 0
+        /// to 2, their uncertainties 3 to 5.
+        /// </summary>
+        public int PoseAngleYawRaw
+        {
+            get { return GetPoseAngle(0); }
+            set { SetPoseAngle(0, value); }
+        }
+
+        public int PoseAnglePitchRaw
+        {
+            get { return GetPoseAngle(1); }
+            set { SetPoseAngle(1, value); }
+        }
+
+        public int PoseAngleRollRaw
+        {
+            get { return GetPoseAngle(2); }
+            set { SetPoseAngle(2, value); }
+        }
+
+        public int PoseAngleYawUncertaintyRaw
+        {
+            get { return GetPoseAngle(3); }
+            set { SetPoseAngle(3, value); }
+        }
+
+        public int PoseAnglePitchUncertaintyRaw
+        {
+            get { return GetPoseAngle(4); }
+            set { SetPoseAngle(4, value); }
+        }
+
+        public int PoseAngleRollUncertaintyRaw
+        {
+            get { return GetPoseAngle(5); }
+            set { SetPoseAngle(5, value); }
+        }
+
+        private unsafe int GetPoseAngle(int field)
+        {
+            int value;
+            VellebexIcaoFaceException.checkError(Module1.GrIFGetPoseAngleCbeff((int)cbeffHandle, imageIndex, field, &value));
+            return value;
+        }
+
+        private void SetPoseAngle(int field, int value)
+        {
+            VellebexIcaoFaceException.checkError(Module1.GrIFSetPoseAngleCbeff((int)cbeffHandle, imageIndex, field, value));
+        }
+
+        /// <summary>
         /// 
         /// 
         /// @since 1.00.00
@@ -390,6 +524,10 @@ namespace Com.Vellebex.IcaoFace
                 // which CodeLeftEye names.
                 return this[54];
             }
+            set
+            {
+                throw new VellebexIcaoFaceException(VellebexIcaoFaceException.ErrorCodeUnsupported);
+            }
         }
 
         public virtual Point RightEye
@@ -397,6 +535,10 @@ namespace Com.Vellebex.IcaoFace
             get
             {
                 return this[53];
+            }
+            set
+            {
+                throw new VellebexIcaoFaceException(VellebexIcaoFaceException.ErrorCodeUnsupported);
             }
         }
 
@@ -406,6 +548,10 @@ namespace Com.Vellebex.IcaoFace
             {
                 // Point 35 is the value also given as CodeMouth.
                 return this[35];
+            }
+            set
+            {
+                throw new VellebexIcaoFaceException(VellebexIcaoFaceException.ErrorCodeUnsupported);
             }
         }
 

@@ -18,6 +18,21 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 			this.nativeFaceImage = handle;
 			this._mouthDetectionEnabled = mouthDetection;
 		}
+
+		/// <summary>
+		/// Opens the bitmap as a native face image, which locates its eyes and, with
+		/// mouthDetection, its mouth.
+		/// </summary>
+		public unsafe FaceImage(System.Drawing.Bitmap image, bool mouthDetection) : this(0, mouthDetection) {
+			byte[] buffer = Module1.ToBuffer(image);
+			int face;
+			fixed (byte* p = buffer) {
+				VellebexIcaoFaceException.checkError(Module1.GrIFCreateFaceImage (
+					p, image.Width, image.Height, mouthDetection ? 1 : 0, &face
+				));
+			}
+			this.nativeFaceImage = face;
+		}
 	#endregion
 
 	#region get, dispose
@@ -46,7 +61,14 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 			}
 		}
 
-		public virtual System.Drawing.Point LeftEye {
+		public virtual unsafe System.Drawing.Point LeftEye {
+			get {
+				int x, y;
+				VellebexIcaoFaceException.checkError(Module1.GrIFGetFaceImageLeftEye (
+					(int)this.nativeFaceImage, &x, &y
+				));
+				return new System.Drawing.Point(x, y);
+			}
 			set {
 				VellebexIcaoFaceException.checkError(Module1.GrIFSetFaceImageLeftEye (
 					(int)this.nativeFaceImage, value.X, value.Y
@@ -54,7 +76,14 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 			}
 		}
 
-		public virtual System.Drawing.Point RightEye {
+		public virtual unsafe System.Drawing.Point RightEye {
+			get {
+				int x, y;
+				VellebexIcaoFaceException.checkError(Module1.GrIFGetFaceImageRightEye (
+					(int)this.nativeFaceImage, &x, &y
+				));
+				return new System.Drawing.Point(x, y);
+			}
 			set {
 				VellebexIcaoFaceException.checkError(Module1.GrIFSetFaceImageRightEye (
 					(int)this.nativeFaceImage, value.X, value.Y
@@ -62,12 +91,100 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 			}
 		}
 
-		public virtual System.Drawing.Point Mouth {
+		public virtual unsafe System.Drawing.Point Mouth {
+			get {
+				int x, y;
+				VellebexIcaoFaceException.checkError(Module1.GrIFGetFaceImageMouth (
+					(int)this.nativeFaceImage, &x, &y
+				));
+				return new System.Drawing.Point(x, y);
+			}
 			set {
 				VellebexIcaoFaceException.checkError(Module1.GrIFSetFaceImageMouth(
 					(int)this.nativeFaceImage, value.X, value.Y
 				));
 			}
+		}
+
+		public virtual unsafe double DetectionProbability {
+			get {
+				double p;
+				VellebexIcaoFaceException.checkError(Module1.GrIFGetFaceImageProbability (
+					(int)this.nativeFaceImage, &p
+				));
+				return p;
+			}
+		}
+
+		/// <summary>
+		/// Packed BGR rows, Width*Height*3 bytes.
+		/// </summary>
+		public virtual unsafe byte[] BufferRGB {
+			get {
+				byte[] _return = new byte[Width * Height * 3];
+				fixed (byte* p = _return) {
+					VellebexIcaoFaceException.checkError(Module1.GrIFGetFaceImageBuffer (
+						(int)this.nativeFaceImage, p
+					));
+				}
+				return _return;
+			}
+		}
+
+		public virtual System.Drawing.Bitmap Image {
+			get {
+				return Module1.ToBitmap(this.BufferRGB, Width, Height);
+			}
+		}
+
+		/// <summary>
+		/// Each adjustment returns a new face image on the native result, with this one's mouth
+		/// option; this image is left as it is.
+		/// </summary>
+		public virtual unsafe BaseImage SetBrightness(double level) {
+			int result;
+			VellebexIcaoFaceException.checkError(Module1.GrIFSetFaceImageBrightness (
+				(int)this.nativeFaceImage, level, &result
+			));
+			return new FaceImage(result, this._mouthDetectionEnabled);
+		}
+
+		public virtual unsafe BaseImage SetContrast(double level) {
+			int result;
+			VellebexIcaoFaceException.checkError(Module1.GrIFSetFaceImageContrast (
+				(int)this.nativeFaceImage, level, &result
+			));
+			return new FaceImage(result, this._mouthDetectionEnabled);
+		}
+
+		public virtual unsafe BaseImage AutoEnhance() {
+			int result;
+			VellebexIcaoFaceException.checkError(Module1.GrIFAutoEnhanceFaceImage (
+				(int)this.nativeFaceImage, &result
+			));
+			return new FaceImage(result, this._mouthDetectionEnabled);
+		}
+
+		/// <summary>
+		/// The properties are read by the new image's constructor while they are still on the stack.
+		/// </summary>
+		public unsafe IcaoImage GetTokenIcaoImage(IcaoImage.IcaoTokenMode mode) {
+			int handle;
+			GrFaceImageProperties props;
+			VellebexIcaoFaceException.checkError(Module1.GrIFGetTokenIcao (
+				(int)this.nativeFaceImage, (int)mode, &handle, &props
+			));
+			return new IcaoImageImpl(handle, (long)&props);
+		}
+
+		public unsafe FullFrontalIcaoImage GetFullFrontalIcaoImage(IcaoImage.IcaoFullFrontalMode mode) {
+			int handle;
+			GrFaceImageProperties props;
+			GrFullFrontalProperties frontal;
+			VellebexIcaoFaceException.checkError(Module1.GrIFGetFullFrontalIcao (
+				(int)this.nativeFaceImage, (int)mode, &handle, &props, &frontal
+			));
+			return new FullFrontalIcaoImageImpl(handle, (long)&props, (long)&frontal);
 		}
 
 		/// <summary>

@@ -144,24 +144,73 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 		/// Feature positions cannot be set on this type; each of these setters always throws with
 		/// code -5.
 		/// </summary>
-		public virtual System.Drawing.Point LeftEye {
+		public virtual unsafe System.Drawing.Point LeftEye {
+			get {
+				int x, y;
+				VellebexIcaoFaceException.checkError(Module1.GrIFGetIcaoLeftEye (
+					(int)this.nativeIcaoImage, &x, &y
+				));
+				return new System.Drawing.Point(x, y);
+			}
 			set {
 				throw new VellebexIcaoFaceException(-5);
 			}
 		}
 
-		public virtual System.Drawing.Point RightEye {
+		public virtual unsafe System.Drawing.Point RightEye {
+			get {
+				int x, y;
+				VellebexIcaoFaceException.checkError(Module1.GrIFGetIcaoRightEye (
+					(int)this.nativeIcaoImage, &x, &y
+				));
+				return new System.Drawing.Point(x, y);
+			}
 			set {
 				throw new VellebexIcaoFaceException(-5);
 			}
 		}
 
-		public virtual System.Drawing.Point Mouth {
+		public virtual unsafe System.Drawing.Point Mouth {
+			get {
+				int x, y;
+				VellebexIcaoFaceException.checkError(Module1.GrIFGetIcaoMouth (
+					(int)this.nativeIcaoImage, &x, &y
+				));
+				return new System.Drawing.Point(x, y);
+			}
 			set {
 				throw new VellebexIcaoFaceException(-5);
 			}
 		}
 
+
+		public virtual unsafe double DetectionProbability {
+			get {
+				double p;
+				VellebexIcaoFaceException.checkError(Module1.GrIFGetIcaoProbability (
+					(int)this.nativeIcaoImage, &p
+				));
+				return p;
+			}
+		}
+
+		public virtual unsafe byte[] BufferRGB {
+			get {
+				byte[] _return = new byte[Width * Height * 3];
+				fixed (byte* p = _return) {
+					VellebexIcaoFaceException.checkError(Module1.GrIFGetIcaoBuffer (
+						(int)this.nativeIcaoImage, p
+					));
+				}
+				return _return;
+			}
+		}
+
+		public virtual System.Drawing.Bitmap Image {
+			get {
+				return Module1.ToBitmap(this.BufferRGB, Width, Height);
+			}
+		}
 
 		public System.Drawing.Rectangle RegionOfInterest {
 			get {
@@ -228,6 +277,34 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 
 		public virtual BaseImage AutoEnhance() {
 			return AutoEnhanceIcaoImage();
+		}
+
+		/// <summary>
+		/// Each adjustment returns a new image on the native result; a full-frontal image gives a
+		/// full-frontal copy with its geometry.
+		/// </summary>
+		public unsafe IcaoImage SetBrightIcaoImage(double level) {
+			int result;
+			VellebexIcaoFaceException.checkError(Module1.GrIFSetIcaoBrightness (
+				(int)this.nativeIcaoImage, level, &result
+			));
+			return this is FullFrontalIcaoImage ? new FullFrontalIcaoImageImpl(result, (FullFrontalIcaoImage)this) : (IcaoImage)new IcaoImageImpl(result, this);
+		}
+
+		public unsafe IcaoImage SetContrastIcaoImage(double level) {
+			int result;
+			VellebexIcaoFaceException.checkError(Module1.GrIFSetIcaoContrast (
+				(int)this.nativeIcaoImage, level, &result
+			));
+			return this is FullFrontalIcaoImage ? new FullFrontalIcaoImageImpl(result, (FullFrontalIcaoImage)this) : (IcaoImage)new IcaoImageImpl(result, this);
+		}
+
+		public unsafe IcaoImage AutoEnhanceIcaoImage() {
+			int result;
+			VellebexIcaoFaceException.checkError(Module1.GrIFAutoEnhanceIcao (
+				(int)this.nativeIcaoImage, &result
+			));
+			return this is FullFrontalIcaoImage ? new FullFrontalIcaoImageImpl(result, (FullFrontalIcaoImage)this) : (IcaoImage)new IcaoImageImpl(result, this);
 		}
 
 		/// <summary>

@@ -26,6 +26,11 @@ namespace Com.Vellebex.IcaoFace
 
         // Not const or literal to avoid inlining on .NET
 
+        public VellebexIcaoFaceException(int errCode) : base("Vellebex IcaoFace error code " + errCode)
+        {
+            this.errCode = errCode;
+        }
+
         public int getErrorCode()
         {
             return errCode;
