@@ -520,9 +520,7 @@ namespace Com.Vellebex.IcaoFace
         {
             get
             {
-                // The getter reads point 54, which CodeRightEye names; RightEye below reads 53,
-                // which CodeLeftEye names.
-                return this[54];
+                return this[CodeLeftEye];
             }
             set
             {
@@ -534,7 +532,7 @@ namespace Com.Vellebex.IcaoFace
         {
             get
             {
-                return this[53];
+                return this[CodeRightEye];
             }
             set
             {

@@ -22,11 +22,11 @@ namespace Com.Vellebex.IcaoFace
         }
 
         /// <summary>
-        /// Only the container object is replaced; cbeffHandle keeps its old value, so native calls
-        /// still use the earlier handle.
+        /// Replaces the container and its native handle, which later native calls use.
         /// </summary>
         public void setCbeff(long cbeffHanfle, Cbeff cbeff)
         {
+            this.cbeffHandle = cbeffHanfle;
             this.cbeff = cbeff;
         }
     }

@@ -6,6 +6,7 @@
  */
 #include <dirent.h>
 #include <math.h>
+#include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
 
@@ -375,3 +376,153 @@ int GrIFSetIcaoBrightness(int icao, double level, int *result) { return adjust(i
 int GrIFSetIcaoContrast(int icao, double level, int *result) { return adjust(icao, 1, 1, level, result); }
 
 int GrIFAutoEnhanceIcao(int icao, int *result) { return adjust(icao, 1, 2, 1, result); }
+
+/* A CBEFF container: its images, each with pixels, feature points (code, x, y) and six pose fields. */
+typedef struct { int code, x, y; } FeaturePoint;
+
+typedef struct {
+	int w, h, compression, pointCount;
+	unsigned char *px;
+	FeaturePoint points[3];
+	int pose[6];
+} CbeffImage;
+
+typedef struct { int count; CbeffImage *images; } Cbeff;
+
+static Cbeff **containers;
+static int containerCount;
+
+static Cbeff *findCbeff(int handle)
+{
+	return handle < 1 || handle > containerCount ? NULL : containers[handle - 1];
+}
+
+static CbeffImage *findCbeffImage(int handle, int index)
+{
+	Cbeff *c = findCbeff(handle);
+	return c == NULL || index < 0 || index >= c->count ? NULL : &c->images[index];
+}
+
+int GrIFCreateCbeff(int *cbeff)
+{
+	if (cbeff == NULL) return NULLARG;
+	containers = realloc(containers, (containerCount + 1) * sizeof *containers);
+	containers[containerCount++] = calloc(1, sizeof(Cbeff));
+	*cbeff = containerCount;
+	return OK;
+}
+
+int GrIFDeleteCbeff(int cbeff)
+{
+	Cbeff *c = findCbeff(cbeff);
+	int i;
+	if (c == NULL) return INVALID;
+	for (i = 0; i < c->count; i++) free(c->images[i].px);
+	free(c->images);
+	free(c);
+	containers[cbeff - 1] = NULL;
+	return OK;
+}
+
+int GrIFAddIcaoToCbeff(int cbeff, void *icao, short withROI, int compression)
+{
+	static const int codes[3] = { 53, 54, 35 };
+	Cbeff *c = findCbeff(cbeff);
+	Image *im;
+	CbeffImage *out;
+	int x0 = 0, y0 = 0, y, f;
+	if (icao == NULL) return NULLARG;
+	im = findImage((int)(intptr_t)icao, 1);
+	if (c == NULL || im == NULL) return INVALID;
+	c->images = realloc(c->images, (c->count + 1) * sizeof *c->images);
+	out = memset(&c->images[c->count++], 0, sizeof *out);
+	out->w = im->w;
+	out->h = im->h;
+	if (withROI == 1) {
+		x0 = im->props.left;
+		y0 = im->props.top;
+		out->w = im->props.right - x0;
+		out->h = im->props.bottom - y0;
+	}
+	out->compression = compression;
+	out->px = malloc((size_t)out->w * out->h * 3 + 1);
+	for (y = 0; y < out->h; y++)
+		memcpy(out->px + (size_t)y * out->w * 3, im->px + ((size_t)(y + y0) * im->w + x0) * 3, (size_t)out->w * 3);
+	for (f = LEFT; f <= MOUTH; f++)
+		if (im->located[f]) {
+			FeaturePoint point = { codes[f], im->x[f] - x0, im->y[f] - y0 };
+			out->points[out->pointCount++] = point;
+		}
+	return OK;
+}
+
+int GrIFRemoveImageFromCbeff(int cbeff, int index)
+{
+	Cbeff *c = findCbeff(cbeff);
+	CbeffImage *im = findCbeffImage(cbeff, index);
+	if (im == NULL) return INVALID;
+	free(im->px);
+	memmove(im, im + 1, (c->count - index - 1) * sizeof *im);
+	c->count--;
+	return OK;
+}
+
+int GrIFGetCbeffImageSize(int cbeff, int index, int *width, int *height)
+{
+	CbeffImage *im = findCbeffImage(cbeff, index);
+	if (width == NULL || height == NULL) return NULLARG;
+	if (im == NULL) return INVALID;
+	*width = im->w;
+	*height = im->h;
+	return OK;
+}
+
+int GrIFGetCbeffImageBuffer(int cbeff, int index, unsigned char *bgr)
+{
+	CbeffImage *im = findCbeffImage(cbeff, index);
+	if (bgr == NULL) return NULLARG;
+	if (im == NULL) return INVALID;
+	memcpy(bgr, im->px, (size_t)im->w * im->h * 3);
+	return OK;
+}
+
+int GrIFGetFaceFeaturePointCbeff(int cbeff, int index, int code, int *x, int *y)
+{
+	CbeffImage *im = findCbeffImage(cbeff, index);
+	int i;
+	if (x == NULL || y == NULL) return NULLARG;
+	if (im == NULL) return INVALID;
+	for (i = 0; i < im->pointCount; i++)
+		if (im->points[i].code == code) {
+			*x = im->points[i].x;
+			*y = im->points[i].y;
+			return OK;
+		}
+	return FAIL;
+}
+
+int GrIFRemoveFaceFeaturePointCbeff(int cbeff, int index, unsigned int point)
+{
+	CbeffImage *im = findCbeffImage(cbeff, index);
+	if (im == NULL || point >= (unsigned int)im->pointCount) return INVALID;
+	memmove(&im->points[point], &im->points[point + 1], (im->pointCount - point - 1) * sizeof im->points[0]);
+	im->pointCount--;
+	return OK;
+}
+
+int GrIFGetPoseAngleCbeff(int cbeff, int index, int field, int *value)
+{
+	CbeffImage *im = findCbeffImage(cbeff, index);
+	if (value == NULL) return NULLARG;
+	if (im == NULL || field < 0 || field > 5) return INVALID;
+	*value = im->pose[field];
+	return OK;
+}
+
+int GrIFSetPoseAngleCbeff(int cbeff, int index, int field, int value)
+{
+	CbeffImage *im = findCbeffImage(cbeff, index);
+	if (im == NULL || field < 0 || field > 5 || value < 0 || value > 181) return INVALID;
+	im->pose[field] = value;
+	return OK;
+}
