@@ -2,14 +2,10 @@ using System.Drawing;
 using System.Linq;
 using Com.Vellebex.IcaoFace;
 using Xunit;
+using static Photo;
 
 public class CbeffTests
 {
-    static void AssertError(int code, System.Action call)
-    {
-        Assert.Equal(code, Assert.Throws<VellebexIcaoFaceException>(call).getErrorCode());
-    }
-
     static void WithImages(System.Action<IcaoImage, FullFrontalIcaoImage, Cbeff> test)
     {
         using (var face = new FaceImage(Photo.Face(), true))

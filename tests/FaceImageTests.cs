@@ -2,14 +2,10 @@ using System.Drawing;
 using System.Linq;
 using Com.Vellebex.IcaoFace;
 using Xunit;
+using static Photo;
 
 public class FaceImageTests
 {
-    static void AssertError(int code, System.Action call)
-    {
-        Assert.Equal(code, Assert.Throws<VellebexIcaoFaceException>(call).getErrorCode());
-    }
-
     [Fact]
     public void OpeningAPhotoLocatesItsEyesAndMouth()
     {

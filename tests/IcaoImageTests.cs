@@ -2,14 +2,10 @@ using System.Drawing;
 using System.Linq;
 using Com.Vellebex.IcaoFace;
 using Xunit;
+using static Photo;
 
 public class IcaoImageTests
 {
-    static void AssertError(int code, System.Action call)
-    {
-        Assert.Equal(code, Assert.Throws<VellebexIcaoFaceException>(call).getErrorCode());
-    }
-
     [Theory]
     [InlineData(IcaoImage.IcaoTokenMode.Mode_Auto, 240)]
     [InlineData(IcaoImage.IcaoTokenMode.Mode_720, 720)]

@@ -1,4 +1,5 @@
 using System.Drawing;
+using Com.Vellebex.IcaoFace;
 using Xunit;
 
 // The stand-in keeps its handles in one table and GDI+ under mono is not safe to share: one test at a time.
@@ -6,7 +7,7 @@ using Xunit;
 
 /// <summary>
 /// Draws test photos: a 240x320 sheet with 7x7 spots for the eyes at (90, eyesY) and (150, eyesY)
-/// and a 41x5 bar for the mouth centred on (120, 220).
+/// and a 41x5 bar for the mouth centred on (120, 220); and checks the error code a call throws.
 /// </summary>
 static class Photo
 {
@@ -22,5 +23,10 @@ static class Photo
             g.FillRectangle(brush, 100, 218, 41, 5);
         }
         return image;
+    }
+
+    public static void AssertError(int code, System.Action call)
+    {
+        Assert.Equal(code, Assert.Throws<VellebexIcaoFaceException>(call).getErrorCode());
     }
 }
