@@ -94,10 +94,11 @@ public class Cbeff : System.IDisposable {
 
 
 		protected virtual void Dispose (bool p) {
-			if  (p) {
+			if  (p && this.cbeffHandle != 0) {
 				VellebexIcaoFaceException.checkError(Module1.GrIFDeleteCbeff(
 					(int)this.cbeffHandle
 				));
+				this.cbeffHandle = 0;
 			}
 		}
 

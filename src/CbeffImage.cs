@@ -378,6 +378,8 @@ namespace Com.Vellebex.IcaoFace
             }
             catch (VellebexIcaoFaceException) { }
 
+            gim.Dispose();
+            pen.Dispose();
             return im;
         }
 

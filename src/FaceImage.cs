@@ -239,6 +239,8 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 				gim.DrawLine(pen, this.Mouth.X, this.Mouth.Y - Size, this.Mouth.X, this.Mouth.Y + Size);
 			} catch(VellebexIcaoFaceException) {}
 
+			gim.Dispose();
+			pen.Dispose();
 			return im;
 		}
 
@@ -254,13 +256,14 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 		}
 
 		/// <summary>
-		/// Only the disposing path deletes the native face image.
+		/// Only the disposing path deletes the native face image, once: the handle is then zero.
 		/// </summary>
 		protected virtual void Dispose (bool p) {
-			if  (p) {
+			if  (p && this.nativeFaceImage != 0) {
 				VellebexIcaoFaceException.checkError(Module1.GrIFDeleteFaceImage (
 					(int)this.nativeFaceImage
 				));
+				this.nativeFaceImage = 0;
 			}
 		}
 

@@ -256,6 +256,8 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 				gim.DrawRectangle(pen, RegionOfInterest);
 			} catch (VellebexIcaoFaceException) {}
 
+			gim.Dispose();
+			pen.Dispose();
 			return im;
 		}
 
@@ -311,8 +313,9 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 		/// Only the disposing path frees the native image; a false argument does nothing.
 		/// </summary>
 		protected virtual void Dispose (bool p) {
-			if  (p) {
+			if  (p && this.nativeIcaoImage != 0) {
 				this.DeleteNativeIcao();
+				this.nativeIcaoImage = 0;
 			}
 		}
 	

@@ -50,6 +50,7 @@ public class CbeffTests
         {
             var other = new Cbeff();
             other.Dispose();
+            other.Dispose();
             AssertError(VellebexIcaoFaceException.ErrorCodeInvalidValue, () => other.AddImage(token));
         });
     }

@@ -85,6 +85,7 @@ public class FaceImageTests
     {
         var face = new FaceImage(Photo.Face(), true);
         face.Dispose();
+        face.Dispose();
         AssertError(VellebexIcaoFaceException.ErrorCodeInvalidValue, () => { var p = face.LeftEye; });
     }
 

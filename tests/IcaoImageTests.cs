@@ -135,6 +135,7 @@ public class IcaoImageTests
         {
             var token = face.GetTokenIcaoImage(IcaoImage.IcaoTokenMode.Mode_Auto);
             token.Dispose();
+            token.Dispose();
             AssertError(VellebexIcaoFaceException.ErrorCodeInvalidValue, () => { var b = token.BufferRGB; });
         }
     }
