@@ -15,7 +15,7 @@ public class Cbeff : System.IDisposable {
 	#region push
 		public unsafe Cbeff() {
 			int handle;
-			VellebexIcaoFaceException.checkError(Module1.GrIFCreateCbeff(&handle));
+			VellebexIcaoFaceException.checkError(NativeMethods.GrIFCreateCbeff(&handle));
 			this.cbeffHandle = handle;
 			this.images = new List<CbeffImage>();
 		}
@@ -23,7 +23,7 @@ public class Cbeff : System.IDisposable {
 
 	#region get, dispose
 		private unsafe void DeleteNativeCbeff() {
-			VellebexIcaoFaceException.checkError(Module1.GrIFDeleteCbeff(
+			VellebexIcaoFaceException.checkError(NativeMethods.GrIFDeleteCbeff(
 				(int)this.cbeffHandle
 			));
 		}
@@ -45,7 +45,7 @@ public class Cbeff : System.IDisposable {
 	/// into this container.
 	/// </summary>
 	public void RemoveImage(int index) {
-		VellebexIcaoFaceException.checkError(Module1.GrIFRemoveImageFromCbeff (
+		VellebexIcaoFaceException.checkError(NativeMethods.GrIFRemoveImageFromCbeff (
 			(int)this.cbeffHandle,
 		 	index
 		));
@@ -72,7 +72,7 @@ public class Cbeff : System.IDisposable {
 			imageHandle = (void*) ((FullFrontalIcaoImageImpl)image).getNativeHandle();
 		}
 		
-		VellebexIcaoFaceException.checkError(Module1.GrIFAddIcaoToCbeff (
+		VellebexIcaoFaceException.checkError(NativeMethods.GrIFAddIcaoToCbeff (
 			(int)this.cbeffHandle, 
 		    imageHandle,
 		    withROI ? (short)1 : (short)0,
@@ -95,7 +95,7 @@ public class Cbeff : System.IDisposable {
 
 		protected virtual void Dispose (bool p) {
 			if  (p && this.cbeffHandle != 0) {
-				VellebexIcaoFaceException.checkError(Module1.GrIFDeleteCbeff(
+				VellebexIcaoFaceException.checkError(NativeMethods.GrIFDeleteCbeff(
 					(int)this.cbeffHandle
 				));
 				this.cbeffHandle = 0;

@@ -283,7 +283,7 @@ namespace Com.Vellebex.IcaoFace
             get
             {
                 int width, height;
-                VellebexIcaoFaceException.checkError(Module1.GrIFGetCbeffImageSize((int)cbeffHandle, imageIndex, &width, &height));
+                VellebexIcaoFaceException.checkError(NativeMethods.GrIFGetCbeffImageSize((int)cbeffHandle, imageIndex, &width, &height));
                 return new Size(width, height);
             }
         }
@@ -296,7 +296,7 @@ namespace Com.Vellebex.IcaoFace
                 byte[] buffer = new byte[size.Width * size.Height * 3];
                 fixed (byte* p = buffer)
                 {
-                    VellebexIcaoFaceException.checkError(Module1.GrIFGetCbeffImageBuffer((int)cbeffHandle, imageIndex, p));
+                    VellebexIcaoFaceException.checkError(NativeMethods.GrIFGetCbeffImageBuffer((int)cbeffHandle, imageIndex, p));
                 }
                 return buffer;
             }
@@ -307,7 +307,7 @@ namespace Com.Vellebex.IcaoFace
             get
             {
                 Size size = Size;
-                return Module1.ToBitmap(BufferRGB, size.Width, size.Height);
+                return NativeMethods.ToBitmap(BufferRGB, size.Width, size.Height);
             }
         }
 
@@ -320,7 +320,7 @@ namespace Com.Vellebex.IcaoFace
             get
             {
                 int x, y;
-                VellebexIcaoFaceException.checkError(Module1.GrIFGetFaceFeaturePointCbeff((int)cbeffHandle, imageIndex, code, &x, &y));
+                VellebexIcaoFaceException.checkError(NativeMethods.GrIFGetFaceFeaturePointCbeff((int)cbeffHandle, imageIndex, code, &x, &y));
                 return new Point(x, y);
             }
         }
@@ -402,9 +402,9 @@ namespace Com.Vellebex.IcaoFace
         {
             set
             {
-                // Raw pose angles are stored in an encoded form produced by Module1.bc, so the
-                // signed angle is not written directly.
-                PoseAngleYawRaw = Module1.bc(value);
+                // Raw pose angles are stored in an encoded form produced by
+                // NativeMethods.PoseAngleCode, so the signed angle is not written directly.
+                PoseAngleYawRaw = NativeMethods.PoseAngleCode(value);
             }
         }
 
@@ -412,7 +412,7 @@ namespace Com.Vellebex.IcaoFace
         {
             set
             {
-                PoseAnglePitchRaw = Module1.bc(value);
+                PoseAnglePitchRaw = NativeMethods.PoseAngleCode(value);
             }
         }
         
@@ -420,7 +420,7 @@ namespace Com.Vellebex.IcaoFace
         {
             set
             {
-                PoseAngleRollRaw = Module1.bc(value);
+                PoseAngleRollRaw = NativeMethods.PoseAngleCode(value);
             }
         }
         
@@ -493,13 +493,13 @@ namespace Com.Vellebex.IcaoFace
         private unsafe int GetPoseAngle(int field)
         {
             int value;
-            VellebexIcaoFaceException.checkError(Module1.GrIFGetPoseAngleCbeff((int)cbeffHandle, imageIndex, field, &value));
+            VellebexIcaoFaceException.checkError(NativeMethods.GrIFGetPoseAngleCbeff((int)cbeffHandle, imageIndex, field, &value));
             return value;
         }
 
         private void SetPoseAngle(int field, int value)
         {
-            VellebexIcaoFaceException.checkError(Module1.GrIFSetPoseAngleCbeff((int)cbeffHandle, imageIndex, field, value));
+            VellebexIcaoFaceException.checkError(NativeMethods.GrIFSetPoseAngleCbeff((int)cbeffHandle, imageIndex, field, value));
         }
 
         /// <summary>
@@ -515,7 +515,7 @@ namespace Com.Vellebex.IcaoFace
         {
             // The index is cast to uint, so a negative index becomes a very large value and
             // reaches the native call as that value.
-            VellebexIcaoFaceException.checkError(Module1.GrIFRemoveFaceFeaturePointCbeff((int)cbeffHandle, imageIndex, (uint)index));
+            VellebexIcaoFaceException.checkError(NativeMethods.GrIFRemoveFaceFeaturePointCbeff((int)cbeffHandle, imageIndex, (uint)index));
         }
 
         public virtual Point LeftEye

@@ -24,10 +24,10 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 		/// mouthDetection, its mouth.
 		/// </summary>
 		public unsafe FaceImage(System.Drawing.Bitmap image, bool mouthDetection) : this(0, mouthDetection) {
-			byte[] buffer = Module1.ToBuffer(image);
+			byte[] buffer = NativeMethods.ToBuffer(image);
 			int face;
 			fixed (byte* p = buffer) {
-				VellebexIcaoFaceException.checkError(Module1.GrIFCreateFaceImage (
+				VellebexIcaoFaceException.checkError(NativeMethods.GrIFCreateFaceImage (
 					p, image.Width, image.Height, mouthDetection ? 1 : 0, &face
 				));
 			}
@@ -37,20 +37,20 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 
 	#region get, dispose
 		private unsafe void DeleteNativeFaceImage() {
-			VellebexIcaoFaceException.checkError(Module1.GrIFDeleteFaceImage (
+			VellebexIcaoFaceException.checkError(NativeMethods.GrIFDeleteFaceImage (
 				(int)this.nativeFaceImage
 			));
 		}
 
 		public virtual int Width {
 			get {
-				return Module1.GrIFGetFaceImageWidth((int)this.nativeFaceImage);
+				return NativeMethods.GrIFGetFaceImageWidth((int)this.nativeFaceImage);
 			}
 		}
 
 		public virtual int Height {
 			get {
-				return Module1.GrIFGetFaceImageHeight((int)this.nativeFaceImage);
+				return NativeMethods.GrIFGetFaceImageHeight((int)this.nativeFaceImage);
 			}
 		}
 
@@ -64,13 +64,13 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 		public virtual unsafe System.Drawing.Point LeftEye {
 			get {
 				int x, y;
-				VellebexIcaoFaceException.checkError(Module1.GrIFGetFaceImageLeftEye (
+				VellebexIcaoFaceException.checkError(NativeMethods.GrIFGetFaceImageLeftEye (
 					(int)this.nativeFaceImage, &x, &y
 				));
 				return new System.Drawing.Point(x, y);
 			}
 			set {
-				VellebexIcaoFaceException.checkError(Module1.GrIFSetFaceImageLeftEye (
+				VellebexIcaoFaceException.checkError(NativeMethods.GrIFSetFaceImageLeftEye (
 					(int)this.nativeFaceImage, value.X, value.Y
 				));
 			}
@@ -79,13 +79,13 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 		public virtual unsafe System.Drawing.Point RightEye {
 			get {
 				int x, y;
-				VellebexIcaoFaceException.checkError(Module1.GrIFGetFaceImageRightEye (
+				VellebexIcaoFaceException.checkError(NativeMethods.GrIFGetFaceImageRightEye (
 					(int)this.nativeFaceImage, &x, &y
 				));
 				return new System.Drawing.Point(x, y);
 			}
 			set {
-				VellebexIcaoFaceException.checkError(Module1.GrIFSetFaceImageRightEye (
+				VellebexIcaoFaceException.checkError(NativeMethods.GrIFSetFaceImageRightEye (
 					(int)this.nativeFaceImage, value.X, value.Y
 				));
 			}
@@ -94,13 +94,13 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 		public virtual unsafe System.Drawing.Point Mouth {
 			get {
 				int x, y;
-				VellebexIcaoFaceException.checkError(Module1.GrIFGetFaceImageMouth (
+				VellebexIcaoFaceException.checkError(NativeMethods.GrIFGetFaceImageMouth (
 					(int)this.nativeFaceImage, &x, &y
 				));
 				return new System.Drawing.Point(x, y);
 			}
 			set {
-				VellebexIcaoFaceException.checkError(Module1.GrIFSetFaceImageMouth(
+				VellebexIcaoFaceException.checkError(NativeMethods.GrIFSetFaceImageMouth(
 					(int)this.nativeFaceImage, value.X, value.Y
 				));
 			}
@@ -109,7 +109,7 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 		public virtual unsafe double DetectionProbability {
 			get {
 				double p;
-				VellebexIcaoFaceException.checkError(Module1.GrIFGetFaceImageProbability (
+				VellebexIcaoFaceException.checkError(NativeMethods.GrIFGetFaceImageProbability (
 					(int)this.nativeFaceImage, &p
 				));
 				return p;
@@ -123,7 +123,7 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 			get {
 				byte[] _return = new byte[Width * Height * 3];
 				fixed (byte* p = _return) {
-					VellebexIcaoFaceException.checkError(Module1.GrIFGetFaceImageBuffer (
+					VellebexIcaoFaceException.checkError(NativeMethods.GrIFGetFaceImageBuffer (
 						(int)this.nativeFaceImage, p
 					));
 				}
@@ -133,7 +133,7 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 
 		public virtual System.Drawing.Bitmap Image {
 			get {
-				return Module1.ToBitmap(this.BufferRGB, Width, Height);
+				return NativeMethods.ToBitmap(this.BufferRGB, Width, Height);
 			}
 		}
 
@@ -143,7 +143,7 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 		/// </summary>
 		public virtual unsafe BaseImage SetBrightness(double level) {
 			int result;
-			VellebexIcaoFaceException.checkError(Module1.GrIFSetFaceImageBrightness (
+			VellebexIcaoFaceException.checkError(NativeMethods.GrIFSetFaceImageBrightness (
 				(int)this.nativeFaceImage, level, &result
 			));
 			return new FaceImage(result, this._mouthDetectionEnabled);
@@ -151,7 +151,7 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 
 		public virtual unsafe BaseImage SetContrast(double level) {
 			int result;
-			VellebexIcaoFaceException.checkError(Module1.GrIFSetFaceImageContrast (
+			VellebexIcaoFaceException.checkError(NativeMethods.GrIFSetFaceImageContrast (
 				(int)this.nativeFaceImage, level, &result
 			));
 			return new FaceImage(result, this._mouthDetectionEnabled);
@@ -159,7 +159,7 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 
 		public virtual unsafe BaseImage AutoEnhance() {
 			int result;
-			VellebexIcaoFaceException.checkError(Module1.GrIFAutoEnhanceFaceImage (
+			VellebexIcaoFaceException.checkError(NativeMethods.GrIFAutoEnhanceFaceImage (
 				(int)this.nativeFaceImage, &result
 			));
 			return new FaceImage(result, this._mouthDetectionEnabled);
@@ -171,7 +171,7 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 		public unsafe IcaoImage GetTokenIcaoImage(IcaoImage.IcaoTokenMode mode) {
 			int handle;
 			GrFaceImageProperties props;
-			VellebexIcaoFaceException.checkError(Module1.GrIFGetTokenIcao (
+			VellebexIcaoFaceException.checkError(NativeMethods.GrIFGetTokenIcao (
 				(int)this.nativeFaceImage, (int)mode, &handle, &props
 			));
 			return new IcaoImageImpl(handle, (long)&props);
@@ -181,7 +181,7 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 			int handle;
 			GrFaceImageProperties props;
 			GrFullFrontalProperties frontal;
-			VellebexIcaoFaceException.checkError(Module1.GrIFGetFullFrontalIcao (
+			VellebexIcaoFaceException.checkError(NativeMethods.GrIFGetFullFrontalIcao (
 				(int)this.nativeFaceImage, (int)mode, &handle, &props, &frontal
 			));
 			return new FullFrontalIcaoImageImpl(handle, (long)&props, (long)&frontal);
@@ -197,12 +197,12 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 			}
 			set {
 				if (value == true) {
-					VellebexIcaoFaceException.checkError(Module1.GrIFSetFaceImageMouthOption(
+					VellebexIcaoFaceException.checkError(NativeMethods.GrIFSetFaceImageMouthOption(
 						(int)this.nativeFaceImage,
 						(int)1
 					));
 				} else {
-					VellebexIcaoFaceException.checkError(Module1.GrIFSetFaceImageMouthOption(
+					VellebexIcaoFaceException.checkError(NativeMethods.GrIFSetFaceImageMouthOption(
 						(int)this.nativeFaceImage,
 						(int)0
 					));
@@ -260,7 +260,7 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 		/// </summary>
 		protected virtual void Dispose (bool p) {
 			if  (p && this.nativeFaceImage != 0) {
-				VellebexIcaoFaceException.checkError(Module1.GrIFDeleteFaceImage (
+				VellebexIcaoFaceException.checkError(NativeMethods.GrIFDeleteFaceImage (
 					(int)this.nativeFaceImage
 				));
 				this.nativeFaceImage = 0;

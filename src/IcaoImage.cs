@@ -147,7 +147,7 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 		public virtual unsafe System.Drawing.Point LeftEye {
 			get {
 				int x, y;
-				VellebexIcaoFaceException.checkError(Module1.GrIFGetIcaoLeftEye (
+				VellebexIcaoFaceException.checkError(NativeMethods.GrIFGetIcaoLeftEye (
 					(int)this.nativeIcaoImage, &x, &y
 				));
 				return new System.Drawing.Point(x, y);
@@ -160,7 +160,7 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 		public virtual unsafe System.Drawing.Point RightEye {
 			get {
 				int x, y;
-				VellebexIcaoFaceException.checkError(Module1.GrIFGetIcaoRightEye (
+				VellebexIcaoFaceException.checkError(NativeMethods.GrIFGetIcaoRightEye (
 					(int)this.nativeIcaoImage, &x, &y
 				));
 				return new System.Drawing.Point(x, y);
@@ -173,7 +173,7 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 		public virtual unsafe System.Drawing.Point Mouth {
 			get {
 				int x, y;
-				VellebexIcaoFaceException.checkError(Module1.GrIFGetIcaoMouth (
+				VellebexIcaoFaceException.checkError(NativeMethods.GrIFGetIcaoMouth (
 					(int)this.nativeIcaoImage, &x, &y
 				));
 				return new System.Drawing.Point(x, y);
@@ -187,7 +187,7 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 		public virtual unsafe double DetectionProbability {
 			get {
 				double p;
-				VellebexIcaoFaceException.checkError(Module1.GrIFGetIcaoProbability (
+				VellebexIcaoFaceException.checkError(NativeMethods.GrIFGetIcaoProbability (
 					(int)this.nativeIcaoImage, &p
 				));
 				return p;
@@ -198,7 +198,7 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 			get {
 				byte[] _return = new byte[Width * Height * 3];
 				fixed (byte* p = _return) {
-					VellebexIcaoFaceException.checkError(Module1.GrIFGetIcaoBuffer (
+					VellebexIcaoFaceException.checkError(NativeMethods.GrIFGetIcaoBuffer (
 						(int)this.nativeIcaoImage, p
 					));
 				}
@@ -208,7 +208,7 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 
 		public virtual System.Drawing.Bitmap Image {
 			get {
-				return Module1.ToBitmap(this.BufferRGB, Width, Height);
+				return NativeMethods.ToBitmap(this.BufferRGB, Width, Height);
 			}
 		}
 
@@ -287,7 +287,7 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 		/// </summary>
 		public unsafe IcaoImage SetBrightIcaoImage(double level) {
 			int result;
-			VellebexIcaoFaceException.checkError(Module1.GrIFSetIcaoBrightness (
+			VellebexIcaoFaceException.checkError(NativeMethods.GrIFSetIcaoBrightness (
 				(int)this.nativeIcaoImage, level, &result
 			));
 			return this is FullFrontalIcaoImage ? new FullFrontalIcaoImageImpl(result, (FullFrontalIcaoImage)this) : (IcaoImage)new IcaoImageImpl(result, this);
@@ -295,7 +295,7 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 
 		public unsafe IcaoImage SetContrastIcaoImage(double level) {
 			int result;
-			VellebexIcaoFaceException.checkError(Module1.GrIFSetIcaoContrast (
+			VellebexIcaoFaceException.checkError(NativeMethods.GrIFSetIcaoContrast (
 				(int)this.nativeIcaoImage, level, &result
 			));
 			return this is FullFrontalIcaoImage ? new FullFrontalIcaoImageImpl(result, (FullFrontalIcaoImage)this) : (IcaoImage)new IcaoImageImpl(result, this);
@@ -303,7 +303,7 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 
 		public unsafe IcaoImage AutoEnhanceIcaoImage() {
 			int result;
-			VellebexIcaoFaceException.checkError(Module1.GrIFAutoEnhanceIcao (
+			VellebexIcaoFaceException.checkError(NativeMethods.GrIFAutoEnhanceIcao (
 				(int)this.nativeIcaoImage, &result
 			));
 			return this is FullFrontalIcaoImage ? new FullFrontalIcaoImageImpl(result, (FullFrontalIcaoImage)this) : (IcaoImage)new IcaoImageImpl(result, this);
@@ -320,7 +320,7 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 		}
 	
 			private unsafe void DeleteNativeIcao() {
-				VellebexIcaoFaceException.checkError(Module1.GrIFDeleteIcao (
+				VellebexIcaoFaceException.checkError(NativeMethods.GrIFDeleteIcao (
 					(int)this.nativeIcaoImage
 				));
 			}

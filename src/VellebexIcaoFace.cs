@@ -24,17 +24,17 @@ namespace Com.Vellebex.IcaoFace
         ///          </param>
         public static unsafe void setLicenseFolder(string folder)
         {
-            // Converts the managed string to a native buffer that must be freed with Module1.free.
-            sbyte* p = Module1.bg(folder);
+            // Converts the managed string to a native buffer that must be freed with NativeMethods.free.
+            sbyte* p = NativeMethods.StringToAnsi(folder);
             try
             {
-                VellebexIcaoFaceException.checkError(Module1.GrIFSetLicenseFolder(p));
+                VellebexIcaoFaceException.checkError(NativeMethods.GrIFSetLicenseFolder(p));
             }
             finally
             {
                 // In a finally so the buffer is freed whether checkError throws or not, including
                 // on ErrorCodeFailedToReadLicense.
-                Module1.free((void*)p);
+                NativeMethods.free((void*)p);
             }
         }
     }

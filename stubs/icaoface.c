@@ -1,7 +1,7 @@
 /*
- * Stand-in for the native face library that ICAO.NET binds to (src/Module1.cs), which can't be
- * had here. It keeps the native API of ../shared/design.md with plain logic of its own, and holds
- * no licence: GrIFSetLicenseFolder always refuses.
+ * Stand-in for the native face library that ICAO.NET binds to (src/NativeMethods.cs), which
+ * can't be had here. It keeps the native API of ../shared/design.md with plain logic of its own,
+ * and holds no licence: GrIFSetLicenseFolder always refuses.
  * Built by stubs/IcaoFace.targets into libIcaoFace.so beside the tests and the example.
  */
 #include <dirent.h>

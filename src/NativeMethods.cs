@@ -35,7 +35,7 @@ namespace Com.Vellebex.IcaoFace
     /// <summary>
     /// Binding to the native face library, and the conversions its callers need.
     /// </summary>
-    internal static unsafe class Module1
+    internal static unsafe class NativeMethods
     {
         [DllImport("IcaoFace")] public static extern int GrIFSetLicenseFolder(sbyte* folder);
 
@@ -82,7 +82,7 @@ namespace Com.Vellebex.IcaoFace
         /// <summary>
         /// A native ANSI copy of the string, null for null; free it with free.
         /// </summary>
-        public static sbyte* bg(string s)
+        public static sbyte* StringToAnsi(string s)
         {
             return (sbyte*)Marshal.StringToHGlobalAnsi(s);
         }
@@ -95,7 +95,7 @@ namespace Com.Vellebex.IcaoFace
         /// <summary>
         /// ISO/IEC 19794-5 code of a pose angle in degrees: -180 is 1, 0 is 91, 180 is 181.
         /// </summary>
-        public static int bc(int angle)
+        public static int PoseAngleCode(int angle)
         {
             return (angle + 180) / 2 + 1;
         }
