@@ -546,8 +546,7 @@ namespace Com.Vellebex.IcaoFace
         {
             get
             {
-                // Point 35 is the value also given as CodeMouth.
-                return this[35];
+                return this[CodeMouth];
             }
             set
             {

@@ -196,15 +196,15 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 				return this._mouthDetectionEnabled;
 			}
 			set {
-				if (value == true) {
+				if (value) {
 					VellebexIcaoFaceException.checkError(NativeMethods.GrIFSetFaceImageMouthOption(
 						(int)this.nativeFaceImage,
-						(int)1
+						1
 					));
 				} else {
 					VellebexIcaoFaceException.checkError(NativeMethods.GrIFSetFaceImageMouthOption(
 						(int)this.nativeFaceImage,
-						(int)0
+						0
 					));
 				}
 			this._mouthDetectionEnabled = value;

@@ -45,15 +45,15 @@ namespace Com.Vellebex.IcaoFace
                 eyesAngle = p->eyesAngle;
                 // Only a byte of exactly 1 counts as a met goal; 0 and any other byte value read
                 // as false.
-                eyesAngleGoal = p->eyesAngleGoal == ((byte)1);
+                eyesAngleGoal = p->eyesAngleGoal == 1;
                 widthFaceRatio = p->widthFaceRatio;
-                widthFaceRatioGoal = p->widthFaceRatioGoal == ((byte)1);
+                widthFaceRatioGoal = p->widthFaceRatioGoal == 1;
                 heightEyesRatio = p->heightEyesRatio;
-                heightEyesRatioGoal = p->heightEyesRatioGoal == ((byte)1);
+                heightEyesRatioGoal = p->heightEyesRatioGoal == 1;
                 heightFaceRatio = p->heightFaceRatio;
-                heightFaceRatioGoal = p->heightFaceRatioGoal == ((byte)1);
+                heightFaceRatioGoal = p->heightFaceRatioGoal == 1;
                 aspectRatio = p->aspectRatio;
-                aspectRatioGoal = p->aspectRatioGoal == ((byte)1);
+                aspectRatioGoal = p->aspectRatioGoal == 1;
                 // Set last, so reaching the finally with ok still false means a read above threw.
                 ok = true;
             }

@@ -9,22 +9,22 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 			/// <summary>
 			///Basic
 			/// </summary>	
-			Basic = (int)0,
+			Basic = 0,
 
 			/// <summary>
 			///Full Frontal
 			/// </summary>	
-			FullFrontal = (int)1,
+			FullFrontal = 1,
 
 			/// <summary>
 			///Filled Full Frontal
 			/// </summary>	
-			FilledFullFrontal = (int)2,
+			FilledFullFrontal = 2,
 
 			/// <summary>
 			///Token
 			/// </summary>	
-			Token = (int)3
+			Token = 3
 		}
 		/// <summary>
 		/// Size of the Token
@@ -33,22 +33,22 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 			/// <summary>
 			///Auto
 			/// </summary>	
-			Mode_Auto = (int)-1,
+			Mode_Auto = -1,
 
 			/// <summary>
 			///720 pixels
 			/// </summary>	
-			Mode_720 = (int)720,
+			Mode_720 = 720,
 
 			/// <summary>
 			///480 pixels
 			/// </summary>	
-			Mode_480 = (int)480,
+			Mode_480 = 480,
 
 			/// <summary>
 			///240 pixels
 			/// </summary>	
-			Mode_240 = (int)240
+			Mode_240 = 240
 		}
 		/// <summary>
 		/// Specify how the image should be processed to get a full frontal image.
@@ -57,15 +57,15 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 			/// <summary>
 			/// Maintains the proportionality between image height and width.
 			/// </summary>
-			AspectRatio = (int)0,
+			AspectRatio = 0,
 			/// <summary>
 			/// Fills the Full Frontal image boundaries.
 			/// </summary>
-			FilledFullFrontal = (int)2,
+			FilledFullFrontal = 2,
 			/// <summary>
 			/// It is what we call here as standard Full Frontal.
 			/// </summary>
-			FullFrontal = (int)1
+			FullFrontal = 1
 		}
 	#endregion Public Atributes
 
@@ -141,8 +141,8 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 		}
 
 		/// <summary>
-		/// Feature positions cannot be set on this type; each of these setters always throws with
-		/// code -5.
+		/// Feature positions cannot be set on this type; each of these setters always throws
+		/// ErrorCodeUnsupported.
 		/// </summary>
 		public virtual unsafe System.Drawing.Point LeftEye {
 			get {
@@ -153,7 +153,7 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 				return new System.Drawing.Point(x, y);
 			}
 			set {
-				throw new VellebexIcaoFaceException(-5);
+				throw new VellebexIcaoFaceException(VellebexIcaoFaceException.ErrorCodeUnsupported);
 			}
 		}
 
@@ -166,7 +166,7 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 				return new System.Drawing.Point(x, y);
 			}
 			set {
-				throw new VellebexIcaoFaceException(-5);
+				throw new VellebexIcaoFaceException(VellebexIcaoFaceException.ErrorCodeUnsupported);
 			}
 		}
 
@@ -179,7 +179,7 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 				return new System.Drawing.Point(x, y);
 			}
 			set {
-				throw new VellebexIcaoFaceException(-5);
+				throw new VellebexIcaoFaceException(VellebexIcaoFaceException.ErrorCodeUnsupported);
 			}
 		}
 

@@ -34,7 +34,7 @@ namespace Com.Vellebex.IcaoFace
             {
                 // In a finally so the buffer is freed whether checkError throws or not, including
                 // on ErrorCodeFailedToReadLicense.
-                NativeMethods.free((void*)p);
+                NativeMethods.free(p);
             }
         }
     }
