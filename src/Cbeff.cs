@@ -64,7 +64,6 @@ public class Cbeff : System.IDisposable {
 
 	public unsafe CbeffImage AddImage(IcaoImage image, bool withROI, int compression) {
 
-		CbeffImage _return = null;
 		void* imageHandle = null;
 		if (image is IcaoImageImpl) {
 			imageHandle = (void*) ((IcaoImageImpl)image).getNativeHandle();
@@ -81,10 +80,10 @@ public class Cbeff : System.IDisposable {
 		
 		// The index is the count before Add, which equals the wrapper's position after Add. The
 		// native add runs first, so a failure adds nothing here.
-		_return = new CbeffImageImpl(this.cbeffHandle, this, this.images.Count);
-		this.images.Add(_return);
+		CbeffImage cbeffImage = new CbeffImageImpl(this.cbeffHandle, this, this.images.Count);
+		this.images.Add(cbeffImage);
 		
-		return _return;
+		return cbeffImage;
 	}
 
 	public CbeffImage AddImage(IcaoImage image) {

@@ -388,8 +388,7 @@ namespace Com.Vellebex.IcaoFace
         /// </summary>
         public virtual Bitmap ImageWithFeatures(int width)
         {
-            Color color = Color.Red;
-            return ImageWithFeatures(width, color);
+            return ImageWithFeatures(width, Color.Red);
         }
 
         public virtual Bitmap ImageWithFeatures()

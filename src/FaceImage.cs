@@ -56,8 +56,7 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 
 		public virtual System.Drawing.Size Size {
 			get {
-				System.Drawing.Size _return = new System.Drawing.Size(Width, Height);
-				return _return;
+				return new System.Drawing.Size(Width, Height);
 			}
 		}
 
@@ -121,13 +120,13 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 		/// </summary>
 		public virtual unsafe byte[] BufferRGB {
 			get {
-				byte[] _return = new byte[Width * Height * 3];
-				fixed (byte* p = _return) {
+				byte[] buffer = new byte[Width * Height * 3];
+				fixed (byte* p = buffer) {
 					VellebexIcaoFaceException.checkError(NativeMethods.GrIFGetFaceImageBuffer (
 						(int)this.nativeFaceImage, p
 					));
 				}
-				return _return;
+				return buffer;
 			}
 		}
 
@@ -224,8 +223,7 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 			int Size = width * 4;
 
 			try {
-				System.Drawing.Point temp = this.LeftEye;
-				gim.DrawLine(pen, this.LeftEye.X - Size, this.LeftEye.Y, this.LeftEye.X + Size, temp.Y);
+				gim.DrawLine(pen, this.LeftEye.X - Size, this.LeftEye.Y, this.LeftEye.X + Size, this.LeftEye.Y);
 				gim.DrawLine(pen, this.LeftEye.X, this.LeftEye.Y - Size, this.LeftEye.X, this.LeftEye.Y + Size);
 			} catch (VellebexIcaoFaceException) {}
 

@@ -77,26 +77,16 @@ namespace Com.Vellebex.IcaoFace
             bool ok = false;
             try
             {
-                double eyesAngle = refIcao.eyesAngle;
-                this.eyesAngle = eyesAngle;
-                bool eyesAngleGoal = refIcao.eyesAngleGoal;
-                this.eyesAngleGoal = eyesAngleGoal;
-                double widthFaceRatio = refIcao.widthFaceRatio;
-                this.widthFaceRatio = widthFaceRatio;
-                bool widthFaceRatioGoal = refIcao.widthFaceRatioGoal;
-                this.widthFaceRatioGoal = widthFaceRatioGoal;
-                double heightEyesRatio = refIcao.heightEyesRatio;
-                this.heightEyesRatio = heightEyesRatio;
-                bool heightEyesRatioGoal = refIcao.heightEyesRatioGoal;
-                this.heightEyesRatioGoal = heightEyesRatioGoal;
-                double heightFaceRatio = refIcao.heightFaceRatio;
-                this.heightFaceRatio = heightFaceRatio;
-                bool heightFaceRatioGoal = refIcao.heightFaceRatioGoal;
-                this.heightFaceRatioGoal = heightFaceRatioGoal;
-                double aspectRatio = refIcao.aspectRatio;
-                this.aspectRatio = aspectRatio;
-                bool aspectRatioGoal = refIcao.aspectRatioGoal;
-                this.aspectRatioGoal = aspectRatioGoal;
+                this.eyesAngle = refIcao.eyesAngle;
+                this.eyesAngleGoal = refIcao.eyesAngleGoal;
+                this.widthFaceRatio = refIcao.widthFaceRatio;
+                this.widthFaceRatioGoal = refIcao.widthFaceRatioGoal;
+                this.heightEyesRatio = refIcao.heightEyesRatio;
+                this.heightEyesRatioGoal = refIcao.heightEyesRatioGoal;
+                this.heightFaceRatio = refIcao.heightFaceRatio;
+                this.heightFaceRatioGoal = refIcao.heightFaceRatioGoal;
+                this.aspectRatio = refIcao.aspectRatio;
+                this.aspectRatioGoal = refIcao.aspectRatioGoal;
                 ok = true;
             }
             finally

@@ -92,12 +92,9 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 			this.nativeIcaoImage = handle;
 			this.width = p->width;
 			this.height = p->height;
-			int X, y;
-			X = p->left;
-			y = p->top;
 			// The native edges become origin and size; left 10, top 20, right 110, bottom 170
 			// gives a 100x150 rectangle at (10,20).
-			this.ROI = new System.Drawing.Rectangle(X, y, p->right - X, p->bottom - y);
+			this.ROI = new System.Drawing.Rectangle(p->left, p->top, p->right - p->left, p->bottom - p->top);
 			// A fit value outside 0 to 3 leaves fittype at its default, Basic.
 			switch (p->imageFit) {
 				case 0: this.fittype = IcaoFitType.Basic; break;
@@ -135,8 +132,7 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 
 		public virtual System.Drawing.Size Size {
 			get {
-				System.Drawing.Size _return = new System.Drawing.Size(Width, Height);
-				return _return;
+				return new System.Drawing.Size(Width, Height);
 			}
 		}
 
@@ -196,13 +192,13 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 
 		public virtual unsafe byte[] BufferRGB {
 			get {
-				byte[] _return = new byte[Width * Height * 3];
-				fixed (byte* p = _return) {
+				byte[] buffer = new byte[Width * Height * 3];
+				fixed (byte* p = buffer) {
 					VellebexIcaoFaceException.checkError(NativeMethods.GrIFGetIcaoBuffer (
 						(int)this.nativeIcaoImage, p
 					));
 				}
-				return _return;
+				return buffer;
 			}
 		}
 
@@ -236,8 +232,7 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 			int Size = width * 4;		
 
 			try {
-				System.Drawing.Point temp = this.LeftEye;
-				gim.DrawLine(pen, this.LeftEye.X - Size, this.LeftEye.Y, this.LeftEye.X + Size, temp.Y);
+				gim.DrawLine(pen, this.LeftEye.X - Size, this.LeftEye.Y, this.LeftEye.X + Size, this.LeftEye.Y);
 				gim.DrawLine(pen, this.LeftEye.X, this.LeftEye.Y - Size, this.LeftEye.X, this.LeftEye.Y + Size);
 			} catch (VellebexIcaoFaceException) {}
 	    
@@ -252,8 +247,7 @@ public partial class IcaoImage : BaseImage, System.IDisposable {
 			} catch(VellebexIcaoFaceException) {}
 
 			try {
-				System.Drawing.Rectangle RegionOfInterest = this.RegionOfInterest;
-				gim.DrawRectangle(pen, RegionOfInterest);
+				gim.DrawRectangle(pen, this.RegionOfInterest);
 			} catch (VellebexIcaoFaceException) {}
 
 			gim.Dispose();
