@@ -92,8 +92,8 @@ public class Cbeff : System.IDisposable {
 
 
 
-		protected virtual void Dispose (bool p) {
-			if  (p && this.cbeffHandle != 0) {
+		protected virtual void Dispose (bool disposing) {
+			if  (disposing && this.cbeffHandle != 0) {
 				VellebexIcaoFaceException.checkError(NativeMethods.GrIFDeleteCbeff(
 					(int)this.cbeffHandle
 				));

@@ -257,15 +257,15 @@ namespace Com.Vellebex.IcaoFace
         /// @since 1.00.00
         /// 
         /// </summary>
-        /// <param name="cbeffHanfle"> </param>
+        /// <param name="cbeffHandle"> </param>
         /// <param name="cbeff"> </param>
         /// <param name="imageIndex">
         /// @since 1.00.00
         ///  </param>
-        protected CbeffImage(long cbeffHanfle, Cbeff cbeff, int imageIndex)
+        protected CbeffImage(long cbeffHandle, Cbeff cbeff, int imageIndex)
         {
             this.cbeff = cbeff;
-            this.cbeffHandle = cbeffHanfle;
+            this.cbeffHandle = cbeffHandle;
             this.imageIndex = imageIndex;
         }
 

@@ -24,9 +24,9 @@ namespace Com.Vellebex.IcaoFace
         /// <summary>
         /// Replaces the container and its native handle, which later native calls use.
         /// </summary>
-        public void setCbeff(long cbeffHanfle, Cbeff cbeff)
+        public void setCbeff(long cbeffHandle, Cbeff cbeff)
         {
-            this.cbeffHandle = cbeffHanfle;
+            this.cbeffHandle = cbeffHandle;
             this.cbeff = cbeff;
         }
     }

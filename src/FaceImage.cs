@@ -220,21 +220,21 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 			System.Drawing.Bitmap im = this.Image;
 			System.Drawing.Graphics gim = System.Drawing.Graphics.FromImage(im);
 			System.Drawing.Pen pen = new System.Drawing.Pen(color, width);
-			int Size = width * 4;
+			int size = width * 4;
 
 			try {
-				gim.DrawLine(pen, this.LeftEye.X - Size, this.LeftEye.Y, this.LeftEye.X + Size, this.LeftEye.Y);
-				gim.DrawLine(pen, this.LeftEye.X, this.LeftEye.Y - Size, this.LeftEye.X, this.LeftEye.Y + Size);
+				gim.DrawLine(pen, this.LeftEye.X - size, this.LeftEye.Y, this.LeftEye.X + size, this.LeftEye.Y);
+				gim.DrawLine(pen, this.LeftEye.X, this.LeftEye.Y - size, this.LeftEye.X, this.LeftEye.Y + size);
 			} catch (VellebexIcaoFaceException) {}
 
 			try {
-				gim.DrawLine(pen, this.RightEye.X - Size, this.RightEye.Y, this.RightEye.X + Size, this.RightEye.Y);
-				gim.DrawLine(pen, this.RightEye.X, this.RightEye.Y - Size, this.RightEye.X, this.RightEye.Y + Size);
+				gim.DrawLine(pen, this.RightEye.X - size, this.RightEye.Y, this.RightEye.X + size, this.RightEye.Y);
+				gim.DrawLine(pen, this.RightEye.X, this.RightEye.Y - size, this.RightEye.X, this.RightEye.Y + size);
 			} catch(VellebexIcaoFaceException) {}
 
 			try {
-				gim.DrawLine(pen, this.Mouth.X - Size, this.Mouth.Y, this.Mouth.X + Size, this.Mouth.Y);
-				gim.DrawLine(pen, this.Mouth.X, this.Mouth.Y - Size, this.Mouth.X, this.Mouth.Y + Size);
+				gim.DrawLine(pen, this.Mouth.X - size, this.Mouth.Y, this.Mouth.X + size, this.Mouth.Y);
+				gim.DrawLine(pen, this.Mouth.X, this.Mouth.Y - size, this.Mouth.X, this.Mouth.Y + size);
 			} catch(VellebexIcaoFaceException) {}
 
 			gim.Dispose();
@@ -256,8 +256,8 @@ public partial class FaceImage : BaseImage, System.IDisposable {
 		/// <summary>
 		/// Only the disposing path deletes the native face image, once: the handle is then zero.
 		/// </summary>
-		protected virtual void Dispose (bool p) {
-			if  (p && this.nativeFaceImage != 0) {
+		protected virtual void Dispose (bool disposing) {
+			if  (disposing && this.nativeFaceImage != 0) {
 				VellebexIcaoFaceException.checkError(NativeMethods.GrIFDeleteFaceImage (
 					(int)this.nativeFaceImage
 				));
